@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using GooglePlayGames;
+using UnityEngine.SocialPlatforms;
+
+public class ScoreButton : MonoBehaviour
+{
+    public bool IsTouched()
+    {
+        bool result = false;
+        if (Input.touchCount == 1
+           && Input.touches[0].phase == TouchPhase.Ended)
+        {
+            if (!PointIsOverUI(Input.touches[0].position.x, Input.touches[0].position.y))
+            {
+                Vector3 wp = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                Vector2 touchPos = new Vector2(wp.x, wp.y);
+                Collider2D[] touchedObjects = Physics2D.OverlapPointAll(touchPos);
+                foreach (Collider2D c in touchedObjects)
+                {
+                    if (c == GetComponent<Collider2D>())
+                    {
+                        result = true;
+                    }
+                }
+            }
+        }
+        return result;
+    }
+
+    void Update()
+    {
+        if (IsTouched())
+        {
+			if (Social.localUser.authenticated) {
+				PlayGamesPlatform.Instance.ShowLeaderboardUI("YOUR_LEADERBOARD_ID");
+			}
+			else
+			{
+				Social.localUser.Authenticate ((bool success) => {
+					PlayerPrefs.SetInt("Aut",1);
+					if (success) {
+						Social.ReportScore(PlayerPrefs.GetInt("Record",0), "YOUR_LEADERBOARD_ID", (bool success1) => {
+							PlayGamesPlatform.Instance.ShowLeaderboardUI("YOUR_LEADERBOARD_ID");
+						});
+					}
+				});
+			}
+        }
+
+    }
+
+
+    static List<RaycastResult> tempRaycastResults = new List<RaycastResult>();
+    bool PointIsOverUI(float x, float y)
+    {
+        PointerEventData eventData = new PointerEventData(EventSystem.current);
+        eventData.position = new Vector2(x, y);
+        tempRaycastResults.Clear();
+        EventSystem.current.RaycastAll(eventData, tempRaycastResults);
+        return tempRaycastResults.Count > 0;
+    }
+}
