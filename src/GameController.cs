@@ -206,7 +206,7 @@ public class GameController : MonoBehaviour {
 			Record = Scores;
 			PlayerPrefs.SetInt("Record",Record);
 			if (Social.localUser.authenticated) {
-				Social.ReportScore(Record, "LEADERBOARD_ID_PLACEHOLDER", (bool success) => {
+				Social.ReportScore(Record, "YOUR_LEADERBOARD_ID", (bool success) => {
 				});
 			}
 		}

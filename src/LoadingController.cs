@@ -38,7 +38,7 @@ public class LoadingController : MonoBehaviour
 
 	bool firtPause = true;
 
-	string link = "http://api.example/fball18/";
+	public string link = "http://api.example/fball18/";
 
 	int startBalls = 5;
 
