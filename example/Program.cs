@@ -19,6 +19,8 @@ public static class Program
     {
         var words = line.Trim().Split(' ', 2);
         var arg = words.Length > 1 ? words[1] : "";
+        // A command that acts ends with one more frame, so that a scene it loads again has started.
+        var acts = true;
         switch (words[0])
         {
             case "tap":
@@ -45,15 +47,19 @@ public static class Program
                 break;
             case "wait":
                 for (int i = Math.Max(1, (int)Math.Round(double.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) * 60)); i > 0 && !Engine.Quit; i--) Engine.Frame();
+                acts = false;
                 break;
             case "show":
                 Engine.Frame();
                 Engine.Out.Write(View());
+                acts = false;
                 break;
             default:
                 Engine.Out.WriteLine("commands: tap, touch NAME, click LABEL, key NAME, pause, resume, wait SECONDS, show");
+                acts = false;
                 break;
         }
+        if (acts && !Engine.Quit) Engine.Frame();
     }
 
     // Each active object, indented under its parent, with what the player sees of it.

@@ -22,7 +22,7 @@ namespace UnityEngine
         static Action builder;
         static bool first;
 
-        internal class Routine { public MonoBehaviour owner; public IEnumerator body; }
+        internal class Routine { public MonoBehaviour owner; public IEnumerator body; public bool done; }
         internal class Invoke { public MonoBehaviour owner; public string method; public double next; public float rate; }
 
         // A new run: prefs and sign-in are gone, the builder makes the scene and its first frame runs.
@@ -96,15 +96,15 @@ namespace UnityEngine
             }
             foreach (var b in live.Where(b => b.enabled && b.started && b.gameObject.activeInHierarchy))
                 Send(b, "Update");
-            foreach (var r in routines.ToList())
+            // Routines started here run too. A yielded WWW is already done, so the routine goes on at once; null waits
+            // for the next frame.
+            for (int i = 0; i < routines.Count; i++)
             {
-                if (r.owner.gameObject.destroyed) { routines.Remove(r); continue; }
-                // A yielded WWW is already done, so the routine goes on at once; null waits for the next frame.
-                do
-                {
-                    if (!r.body.MoveNext()) { routines.Remove(r); break; }
-                } while (r.body.Current is WWW);
+                var r = routines[i];
+                do r.done = r.owner.gameObject.destroyed || !r.body.MoveNext();
+                while (!r.done && r.body.Current is WWW);
             }
+            routines.RemoveAll(r => r.done);
             foreach (var i in invokes.ToList())
                 if (i.owner.gameObject.destroyed) invokes.Remove(i);
                 else if (i.next <= Time.now + 1e-6)
