@@ -147,7 +147,7 @@ public class JobTests
         using var play = new Play(adsFill: fill);
         play.Guest();
         play.Player.balls = 0;
-        play.Do("pause", "resume", "click Start", "wait 1", "tap");
+        play.Do("pause", "resume", "click Start", "touch Restart", "wait 1", "tap");
         var view = play.Do("click FreeAds");
         var said = play.Said();
         Assert.Contains(ad, said);
@@ -155,6 +155,10 @@ public class JobTests
         Assert.Single(Regex.Matches(view, "Ball\\d image ball RGBA\\(1, 1, 1, 1\\)"));
         Assert.Matches("timer text \"(09:5\\d|10:00)\"", view);
         Assert.Contains("startAlarm(", said);
+        play.Do("pause", "resume");
+        said = play.Said();
+        Assert.EndsWith("runPush = False\n", said);
+        Assert.DoesNotContain("new_session", said);
     }
 
     [Fact]
