@@ -45,7 +45,7 @@ namespace UnityEngine
             return go;
         }
 
-        public static void Write(string kind, object text)
+        internal static void Write(string kind, object text)
         {
             Out.WriteLine(kind + " " + (text + "").Replace("\n", "\\n"));
         }

@@ -26,11 +26,10 @@ namespace UnityEngine
     public class WWW
     {
         static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        public string url, text = "", error;
+        public string text = "", error;
 
         public WWW(string url, WWWForm form = null)
         {
-            this.url = url;
             try
             {
                 var response = form == null ? client.GetAsync(url).Result : client.PostAsync(url, new FormUrlEncodedContent(form.fields)).Result;
