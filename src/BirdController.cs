@@ -53,7 +53,7 @@ public class BirdController : MonoBehaviour {
         if (col.gameObject.tag == "Obstacle" && !GameController.GameOver) {
             Die();
         }
-        else if (col.gameObject.tag == "Scores")
+        else if (col.gameObject.tag == "Scores" && !GameController.GameOver)
         {
             // The scoring trigger is disabled first so the same gap cannot be counted again.
             col.enabled = false;

@@ -39,8 +39,8 @@ public class GameController : MonoBehaviour {
     void Start () {
         RequestInterstitial();
         rewardBasedVideo = RewardBasedVideoAd.Instance;
-        // Handlers are attached to the shared rewarded-video instance on each Start, so a reloaded
-        // scene adds another set.
+        // Handlers are attached to the shared rewarded-video instance on each Start and taken off in
+        // OnDestroy, so a reloaded scene keeps one set.
         rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
         rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
         rewardBasedVideo.OnAdOpening += HandleRewardBasedVideoOpened;
@@ -151,6 +151,18 @@ public class GameController : MonoBehaviour {
 		readyText.transform.position = Vector3.zero;
 		MainScores.SetVisible (false);
 	}
+
+    void OnDestroy()
+    {
+        rewardBasedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
+        rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+        rewardBasedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
+        rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+        rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+        rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+        rewardBasedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
+        interstitial.Destroy();
+    }
 
 	void Update () {
 		MainScores.SetScores (Scores);

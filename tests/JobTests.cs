@@ -151,6 +151,7 @@ public class JobTests
         var view = play.Do("click FreeAds");
         var said = play.Said();
         Assert.Contains(ad, said);
+        Assert.Single(Regex.Matches(said, "Video completed"));
         Assert.Equal(1, play.Player.balls);
         Assert.Single(Regex.Matches(view, "Ball\\d image ball RGBA\\(1, 1, 1, 1\\)"));
         Assert.Matches("timer text \"(09:5\\d|10:00)\"", view);

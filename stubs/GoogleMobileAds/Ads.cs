@@ -46,6 +46,11 @@ namespace GoogleMobileAds.Api
         {
             Engine.Write("ad", "google interstitial");
         }
+
+        public void Destroy()
+        {
+            loaded = false;
+        }
     }
 
     public class RewardBasedVideoAd

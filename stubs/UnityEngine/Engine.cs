@@ -1,5 +1,5 @@
 // Stand-in for the Unity player: the scene, the frame loop (input, Start, Update, coroutines, invokes, physics,
-// Destroy, LoadLevel), Time, Input, Application, Debug and the output lines.
+// Destroy and LoadLevel, which send OnDestroy), Time, Input, Application, Debug and the output lines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace UnityEngine
 
         static void Load()
         {
-            foreach (var go in scene) go.destroyed = true;
+            foreach (var go in scene) Gone(go);
             scene.Clear();
             routines.Clear();
             invokes.Clear();
@@ -123,9 +123,15 @@ namespace UnityEngine
             }
         }
 
-        static void Remove(GameObject go)
+        static void Gone(GameObject go)
         {
             go.destroyed = true;
+            foreach (var b in go.components.OfType<MonoBehaviour>().Where(b => b.started)) Send(b, "OnDestroy");
+        }
+
+        static void Remove(GameObject go)
+        {
+            Gone(go);
             scene.Remove(go);
             foreach (var child in go.transform.children.ToList()) Remove(child.gameObject);
             go.transform.SetParent(null, false);

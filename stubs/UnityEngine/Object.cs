@@ -192,7 +192,8 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine)
         {
-            if (!gameObject.destroyed && routine.MoveNext())
+            if (gameObject.destroyed) throw new System.NullReferenceException(GetType().Name + " has been destroyed");
+            if (routine.MoveNext())
                 Engine.routines.Add(new Engine.Routine { owner = this, body = routine });
         }
 
