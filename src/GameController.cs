@@ -112,7 +112,7 @@ public class GameController : MonoBehaviour {
         {
             // On a restart the chosen team's sprite is put back on the character, if that team is
             // found.
-            var team = loading.team.Find(mm => mm.name == PlayerPrefs.GetString("team"));
+            var team = loading.team.Find(t => t.name == PlayerPrefs.GetString("team"));
             if (team != null)
             {
                 var avtr = GameObject.Find("Bird").transform.Find("Sprite");
@@ -233,14 +233,14 @@ public class GameController : MonoBehaviour {
         try_goals.Add(Scores);
         // Average per round over this session; with rounds of 3, 0 and 5 the sum is 8 and the
         // average 8/3 ≈ 2.67. It stays 0 when every round scored 0.
-        float middle_score = 0.0f;
+        float average_score = 0.0f;
         int sum = 0;
         foreach (int s in try_goals)
             sum += s;
         if (sum > 0)
-            middle_score = (float)sum / try_goals.Count;
+            average_score = (float)sum / try_goals.Count;
         StartCoroutine(loading.set_score(PlayerPrefs.GetString("id_game", SystemInfo.deviceUniqueIdentifier), PlayerPrefs.GetString("team",""),
-            Record.ToString(), Scores.ToString(), goals.ToString(), middle_score.ToString()));
+            Record.ToString(), Scores.ToString(), goals.ToString(), average_score.ToString()));
     }
 
     private void ShowRewardedVideo()

@@ -36,7 +36,7 @@ public class LoadingController : MonoBehaviour
 
 	AndroidJavaObject nativeObj;
 
-	bool firtPause = true;
+	bool firstPause = true;
 
 	public string link = "http://api.example/fball18/";
 
@@ -67,7 +67,7 @@ public class LoadingController : MonoBehaviour
 
 	void OnApplicationPause (bool paused) {
 
-		if (!firtPause) {
+		if (!firstPause) {
 
 			if (!paused) {
 
@@ -90,7 +90,7 @@ public class LoadingController : MonoBehaviour
             }
 
 		}
-		firtPause = false;
+		firstPause = false;
 	}
 
 	public void cancelPush()
@@ -110,12 +110,12 @@ public class LoadingController : MonoBehaviour
 		nativeObj.SetStatic<bool>("runPush",can);
 	}
 
-	public void setPush(int timer)
+	public void setPush(int delay)
 	{	int id=-1;
 		if (PlayerPrefs.GetInt("push_id",0) != 0) {
 			id=PlayerPrefs.GetInt("push_id",0);
 		} else id=Random.Range(1,10000);
-		nativeObj.CallStatic ("startAlarm",id, "Flappy Ball 2018", "All attempts have been restored", PlayerPrefs.GetString("team")+" needs more goals to win",timer);
+		nativeObj.CallStatic ("startAlarm",id, "Flappy Ball 2018", "All attempts have been restored", PlayerPrefs.GetString("team")+" needs more goals to win",delay);
 		PlayerPrefs.SetInt("push_id",id);
 	}
 
@@ -176,7 +176,7 @@ Debug.Log(www1.text);
 
 					if (string.IsNullOrEmpty (json["team"].Value)) {
 						Debug.Log ("no team"); 
-						team.Sort((Team lvl1, Team lvl2) => { return lvl1.name.CompareTo(lvl2.name); });
+						team.Sort((Team team1, Team team2) => { return team1.name.CompareTo(team2.name); });
 
 							int childs = selectTeamContent.transform.childCount;
 							for (int i = childs - 1; i >= 0; i--)
@@ -210,10 +210,10 @@ Debug.Log(www1.text);
 						selectTeam.SetActive (true);
 
 					} else {
-							var k = team.Find (mm => mm.name == PlayerPrefs.GetString ("team"));
+							var chosen = team.Find (t => t.name == PlayerPrefs.GetString ("team"));
 
-							if (k != null) {
-						GameObject.Find ("Bird").transform.Find ("Sprite").GetComponent<SpriteRenderer> ().sprite = k.img;
+							if (chosen != null) {
+						GameObject.Find ("Bird").transform.Find ("Sprite").GetComponent<SpriteRenderer> ().sprite = chosen.img;
 							}
 
 						InvokeRepeating ("initTimer", 1F, 1F);
@@ -229,7 +229,7 @@ Debug.Log(www1.text);
 		
 	}
 
-	public IEnumerator set_team (string id_game, string comm)
+	public IEnumerator set_team (string id_game, string teamName)
 	{
 		WWW www = new WWW(link + "isinternet.php");
 		yield return www; 
@@ -246,7 +246,7 @@ Debug.Log(www1.text);
 		WWWForm form = new WWWForm();
 		string url = link + "set_team.php";
 		form.AddField("id_game", id_game);
-		form.AddField("team", comm);
+		form.AddField("team", teamName);
 		WWW www1 = new WWW (url, form);
 		yield return www1;
 
@@ -302,8 +302,8 @@ Debug.Log(www1.text);
 				}
 			}
 
-		int timer = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
-		setPush(timer);
+		int delay = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
+		setPush(delay);
 		}
 
 	}
@@ -379,14 +379,14 @@ Debug.Log(www1.text);
 				}
 			}
 
-			int timer = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
-			setPush(timer);
+			int delay = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
+			setPush(delay);
 
 
 	}
 	}
 
-	public IEnumerator set_score (string id_game, string comm, string record, string add_score, string goals, string sr_goal)
+	public IEnumerator set_score (string id_game, string teamName, string record, string add_score, string goals, string average_goals)
 	{
 
 		WWW www = new WWW(link + "isinternet.php");
@@ -403,11 +403,11 @@ Debug.Log(www1.text);
 		WWWForm form = new WWWForm();
 		string url = link + "set_score.php";
 		form.AddField("id_game", id_game);
-		form.AddField("team", comm);
+		form.AddField("team", teamName);
 		form.AddField("score", record.ToString());
 		form.AddField("score_add", add_score);
 		form.AddField("goals", goals);
-		form.AddField("sr_goals", sr_goal);
+		form.AddField("sr_goals", average_goals);
 		WWW www1 = new WWW (url, form);
 		yield return www1;
 		Debug.Log (www1.text);
@@ -466,10 +466,10 @@ Debug.Log(www1.text);
 					GameObject go = Instantiate (rankTeamItem) as GameObject;
 					go.transform.Find ("Name").GetComponent<Text>().text = js["name"].Value;
 						go.transform.Find ("Pos").GetComponent<Text>().text = position.ToString();
-						var k = team.Find (mm => mm.name == js["name"].Value);
+						var known = team.Find (t => t.name == js["name"].Value);
 
-						if (k != null) {
-							go.transform.Find ("Logo").GetComponent<Image>().sprite = k.img;
+						if (known != null) {
+							go.transform.Find ("Logo").GetComponent<Image>().sprite = known.img;
 						}
 					go.transform.Find ("Goals").GetComponent<Text>().text = js["score"].Value;
 
@@ -536,8 +536,8 @@ Debug.Log(www1.text);
 
 				if (newBalls != startBalls)
 				{
-					int timer = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
-					setPush(timer);
+					int delay = (startBalls - PlayerPrefs.GetInt ("balls")) * rekBall - (rekBall - PlayerPrefs.GetInt ("rek"));
+					setPush(delay);
 				}
 				else
 				{

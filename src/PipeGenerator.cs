@@ -9,7 +9,7 @@ public class PipeGenerator : MonoBehaviour {
     public float RespawnTime = 1.0f;
     public float HH = 1.0f;
     public float Spread = 1.0f;
-    public static float ht = 0f;
+    public static float LastHeight = 0f;
 
     // Use this for initialization
     public void StartGenerator () {
@@ -52,8 +52,8 @@ public class PipeGenerator : MonoBehaviour {
             {
                 Instantiate(PipePrefab4, new Vector3(1, randomY, 0), Quaternion.identity);
             }
-            // The last spawn height stays readable through static ht.
-            ht = randomY;
+            // The last spawn height stays readable through static LastHeight.
+            LastHeight = randomY;
 
 
         

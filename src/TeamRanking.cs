@@ -19,21 +19,21 @@ public class TeamRanking : MonoBehaviour {
 	/// </summary>
 	public bool IsTouched () {
 		
-		bool deleteArticle = false;
+		bool result = false;
 		if(Input.touchCount==1 && Input.touches[0].phase == TouchPhase.Ended){
 			if (!PointIsOverUI (Input.touches [0].position.x, Input.touches [0].position.y)) {
 				
 				Vector3 wp = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
 				Vector2 touchPos = new Vector2(wp.x, wp.y);
-				Collider2D[] col = Physics2D.OverlapPointAll(touchPos);
-				foreach (Collider2D cols in col) { 
-					if (cols == GetComponent<Collider2D>()) {
-						deleteArticle = true;
+				Collider2D[] touchedObjects = Physics2D.OverlapPointAll(touchPos);
+				foreach (Collider2D c in touchedObjects) { 
+					if (c == GetComponent<Collider2D>()) {
+						result = true;
 					}
 				}
 			}
 		}
-		return deleteArticle;
+		return result;
 	}
 
 
