@@ -62,7 +62,7 @@ public class GameController : MonoBehaviour {
                 Social.localUser.Authenticate((bool success) => {
                     if (success == true)
                     {
-                        string plr = ((GooglePlayGames.PlayGamesLocalUser)Social.localUser).id;
+                        string plr = Social.localUser.id;
                         goals = 0;
                         try_goals = new List<int>();
                         StartCoroutine(loading.login(plr));

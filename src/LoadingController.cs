@@ -404,7 +404,7 @@ Debug.Log(www1.text);
 		string url = link + "set_score.php";
 		form.AddField("id_game", id_game);
 		form.AddField("team", teamName);
-		form.AddField("score", record.ToString());
+		form.AddField("score", record);
 		form.AddField("score_add", add_score);
 		form.AddField("goals", goals);
 		form.AddField("sr_goals", average_goals);
@@ -576,9 +576,8 @@ Debug.Log(www1.text);
 			answer =  t.Minutes <= 9 ? "0" + t.Minutes + ":": t.Minutes + ":";
 
 		answer1 =  t.Seconds <= 9 ? "0" + t.Seconds : t.Seconds + "";
-			string resultado = answer + answer1; 
 
-		return resultado.Trim();
+		return (answer + answer1).Trim();
 
 	}
 

@@ -10,7 +10,7 @@ namespace GooglePlayGames
 {
     public class PlayGamesLocalUser : ILocalUser
     {
-        public string id;
+        public string id { get; private set; }
 
         public bool authenticated
         {

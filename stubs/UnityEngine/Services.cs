@@ -63,6 +63,7 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ILocalUser
     {
+        string id { get; }
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
